@@ -64,7 +64,7 @@ namespace Dalrazo.Bd.Utilidades
 			string v_usuario = p_coincidencia.Groups["Usuario"].Value;
 			string v_password = p_coincidencia.Groups["Password"].Value;
 
-			return new CredencialesBD(
+			return new CredencialesBD(ControladorBD.OraManagedDA,
 				p_coincidencia.Groups["Bd"].Value,
 				("usuario", v_usuario),
 				("password", v_password)
@@ -78,7 +78,7 @@ namespace Dalrazo.Bd.Utilidades
 		/// <returns>Las credenciales de base de datos construidas</returns>
 		private static CredencialesBD InstanciadorCredencialesBdSqlite(Match p_coincidencia)
 		{
-			return new CredencialesBD(p_coincidencia.Groups["Bd"].Value);
+			return new CredencialesBD(ControladorBD.Sqlite, p_coincidencia.Groups["Bd"].Value);
 		}
 
 		/// <summary>
@@ -88,7 +88,7 @@ namespace Dalrazo.Bd.Utilidades
 		/// <returns>Las credenciales de base de datos construidas</returns>
 		private static CredencialesBD InstanciadorCredencialesEnMemoria(Match p_coincidencia)
 		{
-			return new CredencialesBD(p_coincidencia.Groups["Bd"].Value);
+			return new CredencialesBD(ControladorBD.EnMemoria, p_coincidencia.Groups["Bd"].Value);
 		}
 	}
 }

@@ -71,10 +71,11 @@ namespace Dalrazo.Bd.Utilidades
                         finally
                         {
                             // Cleanup runs only on an open connection: the registration is removed
-                            // first, then the connection is closed.
+                            // first, then the connection is closed. It takes no token: when
+                            // listening is cancelled, p_token already is.
                             if (p_conexion.State == ConnectionState.Open)
                             {
-                                await Cancela(p_conexion, p_evento, p_token);
+                                await Cancela(p_conexion, p_evento, CancellationToken.None);
 
                                 await p_conexion.CloseAsync();
                             }
