@@ -21,6 +21,11 @@ namespace Dalrazo.Bd.Utilidades
             object sender, T e
         );
 
+        /// <summary>
+        /// Pausa de Escucha tras un fallo, antes de volver a intentar.
+        /// </summary>
+        private static readonly TimeSpan PausaEntreIntentos = TimeSpan.FromSeconds(5);
+
 
         /// <summary>
         /// Método que permite escuchar en una conexión a una base de datos, a los eventos lanzados por la base de datos.
@@ -38,9 +43,9 @@ namespace Dalrazo.Bd.Utilidades
                 CancellationToken p_token, int p_tiempoEspera = 24*60*60*1000, int p_polls = 3)
             => await Task.Run(async () =>
                 {
-                    // Reconnect loop. Any failure other than TaskCanceledException is swallowed,
-                    // and the next pass starts at once with no delay between attempts. Only
-                    // cancellation ends the loop.
+                    // Reconnect loop. Any failure other than TaskCanceledException is traced,
+                    // and the next pass starts after PausaEntreIntentos. Only cancellation ends
+                    // the loop.
                     while (true)
                     {
                         if (p_token.IsCancellationRequested) return;
@@ -66,8 +71,10 @@ namespace Dalrazo.Bd.Utilidades
                             // ends listening after the finally block has run.
                             return;
                         }
-                        catch (Exception)
-                        {}
+                        catch (Exception v_excepcion)
+                        {
+                            v_excepcion.Trazar();
+                        }
                         finally
                         {
                             // Cleanup runs only on an open connection: the registration is removed
@@ -80,6 +87,10 @@ namespace Dalrazo.Bd.Utilidades
                                 await p_conexion.CloseAsync();
                             }
                         }
+
+                        // Only a failure gets here, since EsperaVarios ends only by throwing. A
+                        // cancellation cuts the pause short.
+                        await Task.Delay(PausaEntreIntentos, p_token).ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
                     }
                 }
             );
@@ -93,7 +104,7 @@ namespace Dalrazo.Bd.Utilidades
         /// <returns>Task asíncrono de configuración.</returns>
         private static async Task Configura(DbConnection p_conexion, int p_polls, CancellationToken p_token)
         {
-            DbCommand v_comando = p_conexion.CreateCommand();
+            using DbCommand v_comando = p_conexion.CreateCommand();
             // Binds p_polls as Int32 to dbms_alert.set_defaults, which sets the package's polling
             // for this session.
             v_comando.CommandText = "begin dbms_alert.set_defaults(:polls); end;";
@@ -119,7 +130,7 @@ namespace Dalrazo.Bd.Utilidades
         /// <returns>Task asíncrono de registro de eventos.</returns>
         private static async Task Registra(DbConnection p_conexion, string p_evento, AsyncEventHandler<SubscritoEventArgs> p_onSuscrito, CancellationToken p_token)
         {
-            DbCommand v_comando = p_conexion.CreateCommand();
+            using DbCommand v_comando = p_conexion.CreateCommand();
             v_comando.CommandText = "begin dbms_alert.register(:name); end;";
 
             DbParameter v_evento = v_comando.CreateParameter();
@@ -158,7 +169,7 @@ namespace Dalrazo.Bd.Utilidades
         /// <returns>Task asíncrono de cancelación de eventos.</returns>
         private static async Task Cancela(DbConnection p_conexion, string p_evento, CancellationToken p_token)
         {
-            DbCommand v_comando = p_conexion.CreateCommand();
+            using DbCommand v_comando = p_conexion.CreateCommand();
             // Removes this session's registration for the event. Escucha calls it only while the
             // connection is still open.
             v_comando.CommandText = "begin dbms_alert.remove(:name); end;";
@@ -210,7 +221,7 @@ namespace Dalrazo.Bd.Utilidades
         /// <returns>Task asíncrono de espera de evento.</returns>
         private static async Task EsperaUno(DbConnection p_conexion, string p_evento, AsyncEventHandler<RecibidoEventArgs> p_onRecibido, int p_tiempoEspera, CancellationToken p_token)
         {
-            DbCommand v_comando = p_conexion.CreateCommand();
+            using DbCommand v_comando = p_conexion.CreateCommand();
             // waitone blocks the connection until the alert is signalled or the timeout passes. It
             // returns status 0 for a received alert and 1 for a timeout.
             v_comando.CommandText = "begin dbms_alert.waitone(:name, :message, :status, :espera); end;";

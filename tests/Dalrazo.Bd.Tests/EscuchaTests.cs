@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Data;
 using System.Data.Common;
+using System.Diagnostics;
 using Dalrazo.Bd.Stubs;
 using Dalrazo.Bd.Utilidades;
 using Xunit;
@@ -82,5 +83,38 @@ public class EscuchaTests
         Envia("avisos", "tarde");
         DbCommand v_espera = Ejecuta(escucha, "begin dbms_alert.waitone(:name, :message, :status, :espera); end;", ("name", "avisos"), ("message", null), ("status", null), ("espera", 0));
         Assert.Equal(1m, v_espera.Parameters["status"].Value);
+    }
+
+    /// <summary>
+    /// Conexión cuya base de datos no se alcanza: cuenta los intentos de abrirla.
+    /// </summary>
+    private class ConexionInalcanzable : ConexionDbmsAlert
+    {
+        public int Intentos;
+
+        public override void Open()
+        {
+            Intentos++;
+            throw new InvalidOperationException("Base de datos inalcanzable");
+        }
+    }
+
+    [Fact]
+    public async Task Escucha_SinBaseDeDatos_TrazaElErrorYEsperaAntesDeReintentar()
+    {
+        ConexionInalcanzable v_conexion = new();
+        StringWriter v_traza = new();
+        TextWriterTraceListener v_oyente = new(v_traza);
+        Trace.Listeners.Add(v_oyente);
+
+        Task v_escucha = v_conexion.Escucha("avisos", null, null, cancelacion.Token);
+        Assert.True(SpinWait.SpinUntil(() => v_conexion.Intentos > 0, 10000));
+        await Task.Delay(300);
+        cancelacion.Cancel();
+        await v_escucha.WaitAsync(TimeSpan.FromSeconds(10));
+        Trace.Listeners.Remove(v_oyente);
+
+        Assert.Equal(1, v_conexion.Intentos);
+        Assert.Contains("Base de datos inalcanzable", v_traza.ToString());
     }
 }
