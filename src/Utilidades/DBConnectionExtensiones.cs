@@ -78,11 +78,19 @@ namespace Dalrazo.Bd.Utilidades
                         finally
                         {
                             // Cleanup runs only on an open connection: the registration is removed
-                            // first, then the connection is closed. It takes no token: when
-                            // listening is cancelled, p_token already is.
+                            // first, then the connection is closed, even when the removal fails on a
+                            // broken connection. It takes no token: when listening is cancelled,
+                            // p_token already is.
                             if (p_conexion.State == ConnectionState.Open)
                             {
-                                await Cancela(p_conexion, p_evento, CancellationToken.None);
+                                try
+                                {
+                                    await Cancela(p_conexion, p_evento, CancellationToken.None);
+                                }
+                                catch (Exception v_excepcion)
+                                {
+                                    v_excepcion.Trazar();
+                                }
 
                                 await p_conexion.CloseAsync();
                             }

@@ -10,7 +10,7 @@ namespace Dalrazo.Bd.Tests;
 
 public class EscuchaTests
 {
-    private readonly ConexionDbmsAlert escucha = new();
+    private readonly ConexionRota escucha = new();
     private readonly ConexionDbmsAlert emisor = new();
     private readonly CancellationTokenSource cancelacion = new();
     private readonly BlockingCollection<RecibidoEventArgs> recibidos = new();
@@ -97,6 +97,30 @@ public class EscuchaTests
             Intentos++;
             throw new InvalidOperationException("Base de datos inalcanzable");
         }
+    }
+
+    /// <summary>
+    /// Conexión que sigue abierta tras romperse, y cuyos comandos fallan desde entonces.
+    /// </summary>
+    private class ConexionRota : ConexionDbmsAlert
+    {
+        public bool Rota;
+
+        protected override DbCommand CreateDbCommand()
+            => Rota ? throw new InvalidOperationException("Conexión rota") : base.CreateDbCommand();
+    }
+
+    [Fact]
+    public async Task Escucha_ConLaConexionRota_LaCierraYSigueEscuchando()
+    {
+        Task v_escucha = await EmpiezaAEscuchar("rotura");
+
+        escucha.Rota = true;
+
+        Assert.True(SpinWait.SpinUntil(() => escucha.State == ConnectionState.Closed, 10000));
+        Assert.False(v_escucha.IsCompleted);
+        cancelacion.Cancel();
+        await v_escucha.WaitAsync(TimeSpan.FromSeconds(10));
     }
 
     [Fact]
