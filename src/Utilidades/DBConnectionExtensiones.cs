@@ -77,11 +77,11 @@ namespace Dalrazo.Bd.Utilidades
                         }
                         finally
                         {
-                            // Cleanup runs only on an open connection: the registration is removed
-                            // first, then the connection is closed, even when the removal fails on a
-                            // broken connection. It takes no token: when listening is cancelled,
-                            // p_token already is.
-                            if (p_conexion.State == ConnectionState.Open)
+                            // Cleanup runs only on an open or broken connection: the registration is
+                            // removed first, then the connection is closed so that the next pass can
+                            // open it again, even when the removal fails on a broken connection. It
+                            // takes no token: when listening is cancelled, p_token already is.
+                            if (p_conexion.State is ConnectionState.Open or ConnectionState.Broken)
                             {
                                 try
                                 {

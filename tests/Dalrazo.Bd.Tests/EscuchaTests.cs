@@ -100,11 +100,14 @@ public class EscuchaTests
     }
 
     /// <summary>
-    /// Conexión que sigue abierta tras romperse, y cuyos comandos fallan desde entonces.
+    /// Conexión que pasa al estado roto al abrirse, y cuyos comandos fallan desde entonces.
     /// </summary>
     private class ConexionRota : ConexionDbmsAlert
     {
         public bool Rota;
+
+        public override ConnectionState State
+            => Rota && base.State == ConnectionState.Open ? ConnectionState.Broken : base.State;
 
         protected override DbCommand CreateDbCommand()
             => Rota ? throw new InvalidOperationException("Conexión rota") : base.CreateDbCommand();
