@@ -117,11 +117,11 @@ namespace Dalrazo.Bd.Utilidades
             // for this session.
             v_comando.CommandText = "begin dbms_alert.set_defaults(:polls); end;";
 
-            DbParameter v_pollsCumpleaños = v_comando.CreateParameter();
-            v_pollsCumpleaños.ParameterName = "polls";
-            v_pollsCumpleaños.DbType =  DbType.Int32;
-            v_pollsCumpleaños.Value =  p_polls;
-            v_comando.Parameters.Add(v_pollsCumpleaños);
+            DbParameter v_polls = v_comando.CreateParameter();
+            v_polls.ParameterName = "polls";
+            v_polls.DbType =  DbType.Int32;
+            v_polls.Value =  p_polls;
+            v_comando.Parameters.Add(v_polls);
 
             await v_comando.ExecuteNonQueryAsync(p_token);
 
