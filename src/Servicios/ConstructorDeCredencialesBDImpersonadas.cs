@@ -20,10 +20,10 @@ namespace Dalrazo.Bd.Servicios
 		/// <summary>
 		/// Constructor de construcor de credenciales de base de datos impersonadas.
 		/// </summary>
-		/// <param name="p_opcionesDeSid">Opciones de credenciales de base de datos impersonadas.</param>
-		public ConstructorDeCredencialesBDImpersonadas(IOptions<OpcionesDeCredencialesBDImpersonadas> p_opcionesDeSid)
+		/// <param name="p_opcionesDeCredencialesImpersonadas">Opciones de credenciales de base de datos impersonadas.</param>
+		public ConstructorDeCredencialesBDImpersonadas(IOptions<OpcionesDeCredencialesBDImpersonadas> p_opcionesDeCredencialesImpersonadas)
 		{
-			opcionesDeCredencialesImpersonadas = p_opcionesDeSid.Value;
+			opcionesDeCredencialesImpersonadas = p_opcionesDeCredencialesImpersonadas.Value;
 		}
 
 
