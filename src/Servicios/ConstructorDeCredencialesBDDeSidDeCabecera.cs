@@ -78,9 +78,7 @@ namespace Dalrazo.Bd.Servicios
 			// CreaCredenciales returns null.
 			if (!v_diccionario.TryGetValue("SPYBD", out object v_controlador)) return null;
 
-			CredencialesBD v_credenciales = CredencialesBDExtensiones.CreaCredenciales(v_controlador as string);
-
-			return v_credenciales;
+			return CredencialesBDExtensiones.CreaCredenciales(v_controlador as string);
 		}
 
 		/// <summary>
@@ -139,9 +137,7 @@ namespace Dalrazo.Bd.Servicios
 				return new(v_propiedad, null);
 			}
 
-			object v_valorTratado = ObtenerValor(v_valor);
-
-			return new(v_propiedad, v_valorTratado);
+			return new(v_propiedad, ObtenerValor(v_valor));
 		}
 
 		/// <summary>
@@ -199,9 +195,7 @@ namespace Dalrazo.Bd.Servicios
 				throw new InvalidOperationException("No hay valores para el sid");
 			}
 
-			Sid v_sid = new(v_valor, opcionesDeSid.DuracionSid, opcionesDeSid.LlaveSid);
-
-			return v_sid;
+			return new(v_valor, opcionesDeSid.DuracionSid, opcionesDeSid.LlaveSid);
 		}
 	}
 }

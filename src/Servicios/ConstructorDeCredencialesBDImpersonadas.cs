@@ -43,9 +43,7 @@ namespace Dalrazo.Bd.Servicios
 			// an exception.
 			if (!opcionesDeCredencialesImpersonadas.Uids.TryGetValue(p_identificador, out string v_uid)) return null;
 
-			CredencialesBD v_credenciales = CredencialesBDExtensiones.CreaCredenciales(v_uid);
-
-			return v_credenciales;
+			return CredencialesBDExtensiones.CreaCredenciales(v_uid);
 		}
 	}
 }

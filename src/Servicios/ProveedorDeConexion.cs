@@ -91,13 +91,11 @@ namespace Dalrazo.Bd.Servicios
 			// Two callers can both miss the cache and each build a connection. The update lambda
 			// disposes the one just built and keeps the stored one, so every caller receives the
 			// same instance.
-			v_conexion = conexiones.AddOrUpdate(v_identificador, v_conexion, (k, v) =>
+			return conexiones.AddOrUpdate(v_identificador, v_conexion, (k, v) =>
 			{
 				v_conexion.Dispose();
 				return v;
 			});
-
-			return v_conexion;
 		}
 
 		/// <summary>

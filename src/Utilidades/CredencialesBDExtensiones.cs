@@ -61,13 +61,10 @@ namespace Dalrazo.Bd.Utilidades
 			// The user stops at the first '/', the password at the first '@' after it, and Bd
 			// takes the rest. Example: "usuario/password@localhost:1521/miservicio" gives Bd
 			// "localhost:1521/miservicio". An empty user or password still matches.
-			string v_usuario = p_coincidencia.Groups["Usuario"].Value;
-			string v_password = p_coincidencia.Groups["Password"].Value;
-
 			return new CredencialesBD(ControladorBD.OraManagedDA,
 				p_coincidencia.Groups["Bd"].Value,
-				("usuario", v_usuario),
-				("password", v_password)
+				("usuario", p_coincidencia.Groups["Usuario"].Value),
+				("password", p_coincidencia.Groups["Password"].Value)
 			);
 		}
 
