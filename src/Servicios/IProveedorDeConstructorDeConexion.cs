@@ -13,6 +13,6 @@ public interface IProveedorDeConstructorDeConexion{
     /// </summary>
     /// <param name="p_controlador">Una constante del tipo <see cref="ControladorBD"/>.</param>
     /// <returns>Una referencia a el objeto del tipo <see cref="IConstructorDeConexion"/> o la excepción <see cref="ArgumentException"/> en caso de 
-    /// que el controlador de base de datos proporcionado como parámetro de entrada no se contemple dentro del libro de jugadas.</returns>
+    /// que el controlador de base de datos proporcionado como parámetro de entrada no esté entre los constructores registrados.</returns>
     IConstructorDeConexion DameConstructorDeConexion(ControladorBD p_controlador);
 }
