@@ -179,7 +179,7 @@ namespace Dalrazo.Bd.Utilidades
         {
             using DbCommand v_comando = p_conexion.CreateCommand();
             // Removes this session's registration for the event. Escucha calls it only while the
-            // connection is still open.
+            // connection is open or broken.
             v_comando.CommandText = "begin dbms_alert.remove(:name); end;";
 
             DbParameter v_evento = v_comando.CreateParameter();
